@@ -58,11 +58,11 @@ namespace obriLix.bravaNix
             string partName = "";
             if (!string.IsNullOrEmpty(zipDirectory))
             {
-                partName = ".\\" + zipDirectory + "\\" + fileName;
+                partName = "/" + zipDirectory + "/" + fileName;
             }
             else
             {
-                partName = ".\\" + fileName;
+                partName = "/" + fileName;
 
             }
             Uri uri = PackUriHelper.CreatePartUri(new Uri(partName, UriKind.Relative));

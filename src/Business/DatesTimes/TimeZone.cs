@@ -42,16 +42,16 @@ namespace obriLix.Business.DatesTimes
             return new SelectListItem() { Text = Name, Value = Id };
         }
 
-        public DateTime Utc2Local(DateTime UtcDateTime)
+        public System.DateTime Utc2Local(System.DateTime UtcDateTime)
         {
             // Only the standard offset is added, so daylight saving is not applied. Kind is
             // carried over from the input unchanged.
             return UtcDateTime.Add(_timeZoneInfo.BaseUtcOffset);
         }
 
-        public DateTime LocalNow()
+        public System.DateTime LocalNow()
         {
-            return Utc2Local(DateTime.UtcNow);
+            return Utc2Local(System.DateTime.UtcNow);
         }
 
         // Statics

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using obriLix.Data.Library;
+using egTracker.Data.Library;
 
 namespace obriLix.Business.Libraries
 {

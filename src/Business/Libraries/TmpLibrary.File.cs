@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using obriLix.bravaNix;
-using obriLix.Data.Library;
+using egTracker.Data.Library;
 
 namespace obriLix.Business.Libraries
 {

@@ -702,7 +702,7 @@ namespace obriLix.bravaNix.egOpenXmlFormat
 
         public double RowHeightGet_Millimetres(uint rowIndex)
         {
-            return egUnits.Points2Inches(_rowHeighGet_Poins(WorksheetActive, rowIndex));
+            return egUnits.Points2Millimetres(_rowHeighGet_Poins(WorksheetActive, rowIndex));
         }
 
         private double _rowHeighGet_Poins(Worksheet worksheet, uint rowIndex)

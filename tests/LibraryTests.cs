@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -18,6 +19,7 @@ namespace obriLix.Tests
         public LibraryTests()
         {
             TestDatabase.Reset();
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         }
 
         /// <summary>

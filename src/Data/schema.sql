@@ -21,7 +21,7 @@ CREATE TABLE IF NOT EXISTS users (
 CREATE TABLE IF NOT EXISTS events (
     id INTEGER PRIMARY KEY,
     project_id INTEGER REFERENCES projects (id),
-    title TEXT NOT NULL,
+    title TEXT,
     description TEXT,
     when_from DATETIME NOT NULL,
     when_to DATETIME NOT NULL,

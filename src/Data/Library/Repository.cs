@@ -32,8 +32,8 @@ namespace egTracker.Data.Library
             public long Length;
         }
 
-        private const string FolderColumns = "SELECT id, project_id, parent_folder_id, name FROM library_folders ";
-        private const string FileColumns = "SELECT id, network_id, project_id, name, extension, length FROM library_files ";
+        private const string SelectFolders = "SELECT id, project_id, parent_folder_id, name FROM library_folders ";
+        private const string SelectFiles = "SELECT id, network_id, project_id, name, extension, length FROM library_files ";
 
         private readonly int _networkId;
         private readonly string _networkRoot;
@@ -77,7 +77,7 @@ namespace egTracker.Data.Library
         public List<LFolder> GetRootFolders(List<int> projectIds)
         {
             var values = new List<object> { _networkId };
-            return Database.Query(FolderColumns + "WHERE network_id = @p0 AND parent_folder_id IS NULL AND project_id IN (" + Database.InList(projectIds, values) + ")", ReadFolder, values.ToArray());
+            return Database.Query(SelectFolders + "WHERE network_id = @p0 AND parent_folder_id IS NULL AND project_id IN (" + Database.InList(projectIds, values) + ")", ReadFolder, values.ToArray());
         }
 
         /// <summary>
@@ -85,7 +85,7 @@ namespace egTracker.Data.Library
         /// </summary>
         public LFolder GetFolder(int folderId)
         {
-            return Database.Query(FolderColumns + "WHERE id = @p0", ReadFolder, folderId).FirstOrDefault();
+            return Database.Query(SelectFolders + "WHERE id = @p0", ReadFolder, folderId).FirstOrDefault();
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace egTracker.Data.Library
         /// </summary>
         public List<LFolder> GetFolders(int folderId)
         {
-            return Database.Query(FolderColumns + "WHERE parent_folder_id = @p0 ORDER BY id", ReadFolder, folderId);
+            return Database.Query(SelectFolders + "WHERE parent_folder_id = @p0 ORDER BY id", ReadFolder, folderId);
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace egTracker.Data.Library
 
         public List<LFile> GetFiles(int folderId)
         {
-            return Database.Query(FileColumns + "WHERE folder_id = @p0 ORDER BY id", ReadFile, folderId);
+            return Database.Query(SelectFiles + "WHERE folder_id = @p0 ORDER BY id", ReadFile, folderId);
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace egTracker.Data.Library
         /// </summary>
         public LFile GetFile(int fileId)
         {
-            return Database.Query(FileColumns + "WHERE id = @p0", ReadFile, fileId).FirstOrDefault();
+            return Database.Query(SelectFiles + "WHERE id = @p0", ReadFile, fileId).FirstOrDefault();
         }
 
         public byte[] GetFileContents(int fileId)

@@ -1,5 +1,6 @@
 using System.Linq;
 using obriLix.Business.Companies;
+using egTracker.Data;
 using Xunit;
 
 namespace obriLix.Tests
@@ -14,7 +15,7 @@ namespace obriLix.Tests
 
         private static int AddCompany(int networkId, string name)
         {
-            return TestDatabase.Insert("INSERT INTO companies (network_id, name) VALUES (@p0, @p1)", networkId, name);
+            return Database.Insert("INSERT INTO companies (network_id, name) VALUES (@p0, @p1)", networkId, name);
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Web;
 using obriLix.Business.Libraries;
+using egTracker.Data;
 using Xunit;
 using File = obriLix.Business.Libraries.File;
 
@@ -43,7 +44,7 @@ namespace obriLix.Tests
 
         private int StartProject(string name)
         {
-            int projectId = TestDatabase.Insert("INSERT INTO projects (network_id, name) VALUES (@p0, @p1)", NetworkId, name);
+            int projectId = Database.Insert("INSERT INTO projects (network_id, name) VALUES (@p0, @p1)", NetworkId, name);
             _library.NewLibraryProject(name);
             return projectId;
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using obriLix.Business.Schedules;
+using egTracker.Data;
 using Xunit;
 
 namespace obriLix.Tests
@@ -19,10 +20,10 @@ namespace obriLix.Tests
         {
             TestDatabase.Reset();
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-            _alpha = TestDatabase.Insert("INSERT INTO projects (network_id, name, short_name) VALUES (@p0, @p1, @p2)", 1, "Project Alpha", "PA");
-            _beta = TestDatabase.Insert("INSERT INTO projects (network_id, name) VALUES (@p0, @p1)", 1, "Project Beta");
-            _ann = TestDatabase.Insert("INSERT INTO users (username) VALUES (@p0)", "ann");
-            _bob = TestDatabase.Insert("INSERT INTO users (username) VALUES (@p0)", "bob");
+            _alpha = Database.Insert("INSERT INTO projects (network_id, name, short_name) VALUES (@p0, @p1, @p2)", 1, "Project Alpha", "PA");
+            _beta = Database.Insert("INSERT INTO projects (network_id, name) VALUES (@p0, @p1)", 1, "Project Beta");
+            _ann = Database.Insert("INSERT INTO users (username) VALUES (@p0)", "ann");
+            _bob = Database.Insert("INSERT INTO users (username) VALUES (@p0)", "bob");
         }
 
         private static string PopUp(Event e, List<int> editableProjects)

@@ -28,13 +28,5 @@ namespace obriLix.Tests
                 Directory.Delete(LibraryRoot, true);
             }
         }
-
-        /// <summary>
-        /// Adds a row of the web application's own tables and returns its id.
-        /// </summary>
-        public static int Insert(string sql, params object[] values)
-        {
-            return Convert.ToInt32(Database.Scalar(sql + "; SELECT last_insert_rowid();", values));
-        }
     }
 }

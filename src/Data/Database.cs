@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
-using System.Linq;
 using System.Web.Configuration;
 using Mono.Data.Sqlite;
 
@@ -56,6 +55,14 @@ namespace egTracker.Data
             {
                 return command.ExecuteScalar();
             }
+        }
+
+        /// <summary>
+        /// Runs an INSERT and returns the new row's id.
+        /// </summary>
+        public static int Insert(string sql, params object[] values)
+        {
+            return Convert.ToInt32(Scalar(sql + "; SELECT last_insert_rowid();", values));
         }
 
         public static List<T> Query<T>(string sql, Func<IDataRecord, T> map, params object[] values)

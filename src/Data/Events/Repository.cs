@@ -35,8 +35,8 @@ namespace egTrackerData.Events
         /// </summary>
         public int Insert(string title, DateTime whenFrom, DateTime whenTo, int projectId, List<int> assignedToUserIds, string description, DateTime now)
         {
-            int id = Convert.ToInt32(Database.Scalar("INSERT INTO events (title, when_from, when_to, project_id, description, created) VALUES (@p0, @p1, @p2, @p3, @p4, @p5); SELECT last_insert_rowid();",
-                title, whenFrom, whenTo, ProjectOrNone(projectId), description, now));
+            int id = Database.Insert("INSERT INTO events (title, when_from, when_to, project_id, description, created) VALUES (@p0, @p1, @p2, @p3, @p4, @p5)",
+                title, whenFrom, whenTo, ProjectOrNone(projectId), description, now);
             AssignUsers(id, assignedToUserIds);
             return id;
         }

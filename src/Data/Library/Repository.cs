@@ -118,8 +118,8 @@ namespace egTracker.Data.Library
         public int CreateFolder(int parentFolderId, string name)
         {
             LFolder parent = GetFolder(parentFolderId);
-            int id = Convert.ToInt32(Database.Scalar("INSERT INTO library_folders (network_id, project_id, parent_folder_id, name) VALUES (@p0, @p1, @p2, @p3); SELECT last_insert_rowid();",
-                _networkId, parent.ProjectId, parentFolderId, name));
+            int id = Database.Insert("INSERT INTO library_folders (network_id, project_id, parent_folder_id, name) VALUES (@p0, @p1, @p2, @p3)",
+                _networkId, parent.ProjectId, parentFolderId, name);
             Directory.CreateDirectory(FolderPath(id));
             return id;
         }

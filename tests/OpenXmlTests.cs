@@ -61,6 +61,33 @@ namespace obriLix.Tests
         }
 
         [Fact]
+        public void An_xlsx_by_plain_file_name_keeps_rows_sorted_and_reads_an_unset_height_as_zero()
+        {
+            string name = Path.GetRandomFileName() + ".xlsx";
+            try
+            {
+                var xlsx = new egXlsx();
+                xlsx.Create(name);
+                xlsx.SheetAdd("Rows");
+                xlsx.CellValueSet("A", 3, "third");
+                xlsx.CellValueSet("A", 1, "first");
+                xlsx.RowHeightSet_Points(2, 20);
+                Assert.Equal(0, xlsx.RowHeightGet_Millimetres(4));
+                xlsx.SaveAndClose();
+
+                using (var document = SpreadsheetDocument.Open(name, false))
+                {
+                    var rows = document.WorkbookPart.WorksheetParts.Single().Worksheet.Descendants<Row>();
+                    Assert.Equal(new uint[] { 1, 2, 3 }, rows.Select(r => r.RowIndex.Value));
+                }
+            }
+            finally
+            {
+                System.IO.File.Delete(name);
+            }
+        }
+
+        [Fact]
         public void Files_are_zipped_with_repeated_names_numbered_and_folders_kept()
         {
             string zipPath = TempPath("files.zip");

@@ -129,7 +129,7 @@ namespace obriLix.bravaNix
         public static string FileType2MimeType(string FileType, string DefaultMimeType)
         {
             var result = DefaultMimeType;
-            var d = new egMimeType(FileType.Replace(".", "").ToLower(), enumValueType.FileType);
+            var d = new egMimeType(FileType.Replace(".", "").ToLowerInvariant(), enumValueType.FileType);
             if (!string.IsNullOrEmpty(d.MimeType))
             {
                 result = d.MimeType;
@@ -317,7 +317,7 @@ _mimeTypes.Add(new structMimeType("vrml","model/vrml"));
 _mimeTypes.Add(new structMimeType("vxml","application/voicexml+xml"));
 _mimeTypes.Add(new structMimeType("wav","audio/x-wav"));
 _mimeTypes.Add(new structMimeType("wbmp","image/vnd.wap.wbmp"));
-_mimeTypes.Add(new structMimeType("wbmxl","application/vnd.wap.wbxml"));
+_mimeTypes.Add(new structMimeType("wbxml","application/vnd.wap.wbxml"));
 _mimeTypes.Add(new structMimeType("wml","text/vnd.wap.wml"));
 _mimeTypes.Add(new structMimeType("wmlc","application/vnd.wap.wmlc"));
 _mimeTypes.Add(new structMimeType("wmls","text/vnd.wap.wmlscript"));

@@ -57,14 +57,14 @@ namespace obriLix.bravaNix
         }
 
         /// <summary>
-        /// Replace removes every occurrence of the extension text in the name, e.g. "notes.txt"
-        /// with ".txt" gives "notes".
+        /// Only the trailing extension is removed, e.g. "notes.txt" with ".txt" gives "notes" and
+        /// "notes.txt.txt" gives "notes.txt".
         /// </summary>
         public string FileNameWithoutExtenstion
         {
             get
             {
-                return FileName.Replace(FileExtenstion, "");
+                return FileName.Substring(0, FileName.Length - FileExtenstion.Length);
             }
         }
 

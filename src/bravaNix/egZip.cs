@@ -70,17 +70,17 @@ namespace obriLix.bravaNix
 
             var parts = package.GetParts();
             int r = 0;
-            // A name already in the package gets a counter before its extension: "a.txt", then
-            // "a_1.txt", then "a_2.txt". Each attempt starts again from the original part name, so
-            // suffixes do not stack.
-            while (parts.SingleOrDefault(p=> p.Uri == uri)!= null)
+            // A name already in the package, in any letter case, gets a counter before its
+            // extension: "a.txt", then "a_1.txt", then "a_2.txt". Each attempt starts again from
+            // the original part name, so suffixes do not stack.
+            while (parts.SingleOrDefault(p=> string.Equals(p.Uri.OriginalString, uri.OriginalString, StringComparison.OrdinalIgnoreCase))!= null)
             {
                 r++;
                 string temp = partName;
                 var ext = Path.GetExtension(fileName);
                 if (!string.IsNullOrEmpty(ext))
                 {
-                    temp = temp.Replace(ext, string.Format("_{0}{1}", r, ext));
+                    temp = temp.Substring(0, temp.Length - ext.Length) + string.Format("_{0}{1}", r, ext);
                 }
                 else
                 {
@@ -97,8 +97,9 @@ namespace obriLix.bravaNix
             PackagePart packagePart = package.CreatePart(uri, "", CompressionOption.Normal);
 
             using (FileStream fileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
+            using (Stream partStream = packagePart.GetStream())
             {
-                CopyStream(fileStream, packagePart.GetStream());
+                CopyStream(fileStream, partStream);
             }
         }
 

@@ -84,8 +84,8 @@ namespace obriLix.bravaNix.egOpenXmlFormat
         public void Create(string newFilePath)
         {
             // The target directory is created if needed, so the file can be created under a new
-            // folder.
-            var di = Path.GetDirectoryName(newFilePath);
+            // folder. A plain file name resolves to the current directory.
+            var di = Path.GetDirectoryName(Path.GetFullPath(newFilePath));
             if (!Directory.Exists(di))
             {
                 Directory.CreateDirectory(di);
@@ -516,16 +516,13 @@ namespace obriLix.bravaNix.egOpenXmlFormat
         private static string columnIndex2columnName(uint i)
         {
             var ret = "";
-            // Only 1 to 52 map to letters: 1 to 26 give A to Z, and 27 to 52 give AA to AZ. For
-            // example, 28 gives "AB". Index 0 and anything above 52 get no column letters.
-            if (i > 0 && i <= 26)
+            // 1 to 26 give A to Z, 27 gives AA, 28 gives "AB" and 53 gives "BA". Index 0 gets no
+            // column letters.
+            while (i > 0)
             {
-                var c = (char)('A' + (i - 1));
-                ret = c.ToString();
-            }
-            if (i > 26 && i <= 52)
-            {
-                ret = 'A' + (((char)('A' + ((i - 1) - 26))).ToString());
+                i--;
+                ret = (char)('A' + i % 26) + ret;
+                i /= 26;
             }
             return ret;
         }
@@ -638,8 +635,8 @@ namespace obriLix.bravaNix.egOpenXmlFormat
             var cellReference = columnName + rowIndex;
 
             Row rw;
-            // A missing row is appended at the end of SheetData. Rows therefore stay in the order
-            // they were first touched, not sorted by RowIndex.
+            // A missing row goes before the first row with a higher RowIndex, so rows stay sorted
+            // as the schema requires.
             if (sd.Elements<Row>().Where(r => r.RowIndex == rowIndex).Count() != 0)
             {
                 rw = sd.Elements<Row>().Where(r => r.RowIndex == rowIndex).First();
@@ -650,7 +647,7 @@ namespace obriLix.bravaNix.egOpenXmlFormat
                 {
                     RowIndex = rowIndex
                 };
-                sd.Append(rw);
+                sd.InsertBefore(rw, sd.Elements<Row>().FirstOrDefault(r => r.RowIndex > rowIndex));
             }
 
             if (rw.Elements<Cell>().Where(c => c.CellReference.Value == cellReference).Count() > 0)
@@ -707,12 +704,14 @@ namespace obriLix.bravaNix.egOpenXmlFormat
 
         private double _rowHeighGet_Poins(Worksheet worksheet, uint rowIndex)
         {
-            var row = RowGet(worksheet, rowIndex);
-            return row.Height;
+            // A missing row, or one whose height was never set, gives 0 and is not added.
+            var row = worksheet.GetFirstChild<SheetData>().Elements<Row>().FirstOrDefault(r => r.RowIndex == rowIndex);
+            return row != null && row.Height != null ? row.Height.Value : 0;
         }
 
         /// <summary>
-        /// A missing row is created and appended, so reading a height also adds the row.
+        /// A missing row is created and inserted in RowIndex order, so setting a height also adds
+        /// the row.
         /// </summary>
         private Row RowGet(Worksheet worksheet, uint rowIndex)
         {
@@ -728,7 +727,7 @@ namespace obriLix.bravaNix.egOpenXmlFormat
                 {
                     RowIndex = rowIndex
                 };
-                sheetData.Append(row);
+                sheetData.InsertBefore(row, sheetData.Elements<Row>().FirstOrDefault(r => r.RowIndex > rowIndex));
             }
             return row;
         }

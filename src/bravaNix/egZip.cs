@@ -68,12 +68,11 @@ namespace obriLix.bravaNix
             Uri uri = PackUriHelper.CreatePartUri(new Uri(partName, UriKind.Relative));
 
 
-            var parts = package.GetParts();
             int r = 0;
             // A name already in the package, in any letter case, gets a counter before its
             // extension: "a.txt", then "a_1.txt", then "a_2.txt". Each attempt starts again from
             // the original part name, so suffixes do not stack.
-            while (parts.SingleOrDefault(p=> string.Equals(p.Uri.OriginalString, uri.OriginalString, StringComparison.OrdinalIgnoreCase))!= null)
+            while (package.PartExists(uri))
             {
                 r++;
                 string temp = partName;

@@ -13,8 +13,8 @@ namespace obriLix.Business.Libraries
 
         public Folder(int id)
         {
-            egTracker.Data.Library.Repository t = new egTracker.Data.Library.Repository();
-            _data = t.GetFolder(id);
+            egTracker.Data.Library.Repository repository = new egTracker.Data.Library.Repository();
+            _data = repository.GetFolder(id);
         }
 
         private Folder(egTracker.Data.Library.Repository.LFolder data)
@@ -79,8 +79,8 @@ namespace obriLix.Business.Libraries
         /// </summary>
         public static List<Folder> GetFolderAndParentFolders(int id)
         {
-            egTracker.Data.Library.Repository t = new egTracker.Data.Library.Repository();
-            return t.GetFolderAndParentFolders(id).ConvertAll(Data2Folder);
+            egTracker.Data.Library.Repository repository = new egTracker.Data.Library.Repository();
+            return repository.GetFolderAndParentFolders(id).ConvertAll(Data2Folder);
         }
 
 

@@ -51,7 +51,7 @@ namespace obriLix.Business.Libraries
 
         #endregion
 
-        #region Upload File M
+        #region Upload File Methods
 
         public void UploadFiles(int folderId, List<HttpPostedFileBase> postedFiles)
         {

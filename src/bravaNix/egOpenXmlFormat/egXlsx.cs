@@ -699,10 +699,10 @@ namespace obriLix.bravaNix.egOpenXmlFormat
 
         public double RowHeightGet_Millimetres(uint rowIndex)
         {
-            return egUnits.Points2Millimetres(_rowHeighGet_Poins(WorksheetActive, rowIndex));
+            return egUnits.Points2Millimetres(_rowHeightGet_Points(WorksheetActive, rowIndex));
         }
 
-        private double _rowHeighGet_Poins(Worksheet worksheet, uint rowIndex)
+        private double _rowHeightGet_Points(Worksheet worksheet, uint rowIndex)
         {
             // A missing row, or one whose height was never set, gives 0 and is not added.
             var row = worksheet.GetFirstChild<SheetData>().Elements<Row>().FirstOrDefault(r => r.RowIndex == rowIndex);

@@ -95,14 +95,12 @@ namespace obriLix.bravaNix
 
         private string _fileType2MimeType(string FileType)
         {
-            var d = FindByFileType(FileType);
-            return d.MimeType;
+            return FindByFileType(FileType).MimeType;
         }
 
         private string _mimeType2FileType(string MimeType)
         {
-            var d = FindByMimeType(MimeType);
-            return d.FileType;
+            return FindByMimeType(MimeType).FileType;
         }
 
 

@@ -185,16 +185,15 @@ namespace obriLix.bravaNix
         {
             string tmp = Value;
             if (Trim == true) { tmp = Value.Trim(); }
-            List<string> listTmp = list;
             if (SkipDuplicates)
             {
-                if (listTmp.Contains(tmp) == false) { listTmp.Add(tmp); }
+                if (list.Contains(tmp) == false) { list.Add(tmp); }
             }
             else
             {
-                listTmp.Add(tmp);
+                list.Add(tmp);
             }
-            return listTmp;
+            return list;
         }
 
         /// <summary>

@@ -9,33 +9,27 @@ namespace obriLix.bravaNix.egOpenXmlFormat
         #region static methods
         public static double Inches2Points(double inches)
         {
-            var r = inches * 72.0;
-            return r;
+            return inches * 72.0;
         }
         public static double Points2Inches(double points)
         {
-            var r = points / 72.0;
-            return r;
+            return points / 72.0;
         }
         public static double Inches2Millimetres(double inches)
         {
-            var r = inches * 25.4;
-            return r;
+            return inches * 25.4;
         }
         public static double Millimetres2Inches(double millimetres)
         {
-            var r = millimetres / 25.4;
-            return r;
+            return millimetres / 25.4;
         }
         public static double Millimetres2Points(double millimetres)
         {
-            var r = Inches2Points(Millimetres2Inches(millimetres));
-            return r;
+            return Inches2Points(Millimetres2Inches(millimetres));
         }
         public static double Points2Millimetres(double points)
         {
-            var r = Inches2Millimetres(Points2Inches(points));
-            return r;
+            return Inches2Millimetres(Points2Inches(points));
         }
         #endregion
     }

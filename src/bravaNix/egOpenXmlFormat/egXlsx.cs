@@ -172,9 +172,7 @@ namespace obriLix.bravaNix.egOpenXmlFormat
             var css = (CellFormats) workbookStylePart.Stylesheet.Elements().Single(e => e.LocalName == "cellXfs");
             css.Append(cf);
             css.Count = UInt32Value.FromUInt32((uint) css.ChildElements.Count);
-            var styleId = css.Count - 1;
-
-            return styleId;
+            return css.Count - 1;
         }
 
         private static CellFormat _cellFormatCreate(uint numberFormatId, uint fontId, uint fillId, uint borderId,
@@ -673,9 +671,7 @@ namespace obriLix.bravaNix.egOpenXmlFormat
             {
                 CellReference = cellReference
             };
-            var cellParent = rw.InsertBefore(newCell, refCell);
-
-            return cellParent;
+            return rw.InsertBefore(newCell, refCell);
         }
 
         public void RowHeightSet_Millimetres(uint rowIndex, double millimetres)
@@ -803,27 +799,21 @@ namespace obriLix.bravaNix.egOpenXmlFormat
         private WorksheetPart WorksheetPartGet(string sheetName)
         {
             var s = SheetGet(sheetName);
-            var wsp = (WorksheetPart) workbookPart.GetPartById(s.Id);
-
-            return wsp;
+            return (WorksheetPart) workbookPart.GetPartById(s.Id);
         }
 
         private Sheet SheetGet(string sheetName)
         {
             // This returns null for an unknown name, and WorksheetPartGet then fails reading s.Id.
             // Two sheets with the same name make SingleOrDefault throw.
-            var sheet =
-                sheets.Elements<Sheet>()
-                    .SingleOrDefault((Sheet s) => (s.Name) == sheetName);
-            return sheet;
+            return sheets.Elements<Sheet>().SingleOrDefault(s => s.Name == sheetName);
         }
 
         private Sheets sheets
         {
             get
             {
-                var s = workbookPart.Workbook.GetFirstChild<Sheets>();
-                return s;
+                return workbookPart.Workbook.GetFirstChild<Sheets>();
             }
         }
 
@@ -887,8 +877,7 @@ namespace obriLix.bravaNix.egOpenXmlFormat
                         // width applies to column A, the second to B, and so on.
                         foreach (var width in columnWidth)
                         {
-                            double iWidth = width;
-                            cs.Append(ColumnCreate(icol, icol, iWidth));
+                            cs.Append(ColumnCreate(icol, icol, width));
                             icol++;
                         }
                     }
@@ -975,15 +964,13 @@ namespace obriLix.bravaNix.egOpenXmlFormat
 
         private static Column ColumnCreate(uint startColumnIndex, uint endColumnIndex, double columnWidth)
         {
-            var column = new Column
+            return new Column
             {
                 Min = startColumnIndex,
                 Max = endColumnIndex,
                 Width = columnWidth,
                 CustomWidth = true
             };
-
-            return column;
         }
 
 

@@ -58,7 +58,7 @@ namespace obriLix.Business.DatesTimes
 			string s = "";
 			if (Value.HasValue)
 			{
-				System.DateTime dt = System.Convert.ToDateTime(Value);
+				System.DateTime dt = Value.Value;
 				switch (format)
 				{
 					case DateTimeStringFormat.yyyy_MM_dd:
@@ -128,14 +128,14 @@ namespace obriLix.Business.DatesTimes
 				switch (t)
 				{
 					case DateTimeType.DateTime:
-						dt = System.Convert.ToDateTime(Value);
+						dt = Value.Value;
 						break;
 					case DateTimeType.Date:
-						dt = System.Convert.ToDateTime(Value);
+						dt = Value.Value;
 						dt = new System.DateTime(dt.Year, dt.Month, dt.Day);
 						break;
 					default:
-						dt = System.Convert.ToDateTime(Value);
+						dt = Value.Value;
 						break;
 				}
 				s = dt.ToBinary().ToString();
@@ -152,7 +152,7 @@ namespace obriLix.Business.DatesTimes
 			System.Nullable<System.DateTime> dt = null;
 			if (!string.IsNullOrEmpty(s))
 			{
-				dt = (System.Nullable<System.DateTime>)System.DateTime.FromBinary(System.Convert.ToInt64(s));
+				dt = System.DateTime.FromBinary(System.Convert.ToInt64(s));
 			}
 			return new DateTime(dt);
 		}
@@ -177,8 +177,7 @@ namespace obriLix.Business.DatesTimes
 
 		public static List<SelectListItem> GetHours_SelectListItem()
 		{
-            List<SelectListItem> hours = GetHours().ConvertAll<SelectListItem>(HourToSelectListItem);
-			return hours;
+			return GetHours().ConvertAll<SelectListItem>(HourToSelectListItem);
 		}
 
 		/// <summary>
@@ -191,8 +190,7 @@ namespace obriLix.Business.DatesTimes
 
 		public static List<TimeZone> GetTimeZones()
 		{
-			List<TimeZone> toReturn = new List<TimeZoneInfo>(TimeZoneInfo.GetSystemTimeZones()).ConvertAll<TimeZone>(TimeZone.TimeZoneInfo2TimeZone);
-            return toReturn;
+			return new List<TimeZoneInfo>(TimeZoneInfo.GetSystemTimeZones()).ConvertAll<TimeZone>(TimeZone.TimeZoneInfo2TimeZone);
 		}
 
 		public static List<SelectListItem> GetTimeZones_SelectListItem()
@@ -237,9 +235,7 @@ namespace obriLix.Business.DatesTimes
 
 		public static System.DateTime DateTime2Date(System.DateTime datetime)
 		{
-			System.DateTime temp = datetime;
-			temp = new System.DateTime(temp.Year, temp.Month, temp.Day);
-            return temp;
+			return new System.DateTime(datetime.Year, datetime.Month, datetime.Day);
 		}
         #endregion Conversions
 

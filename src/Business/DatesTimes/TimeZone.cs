@@ -70,8 +70,7 @@ namespace obriLix.Business.DatesTimes
             get
             {
                 // A new lookup happens on every read.
-                TimeZone UTC = new TimeZone(timeZone.UTC);
-                return UTC.Id;
+                return new TimeZone(timeZone.UTC).Id;
             }
         }
     }

@@ -34,10 +34,8 @@ namespace obriLix.Business.Libraries
         /// </summary>
         public List<Folder> GetFolders(List<int> projects)
         {
-            var d = _repository.GetRootFolders(projects).ToList();
-            var l = d.ConvertAll(Folder.Data2Folder);
-            l = (from t in l orderby t.Name select t).ToList();
-            return l;
+            var folders = _repository.GetRootFolders(projects).ConvertAll(Folder.Data2Folder);
+            return (from t in folders orderby t.Name select t).ToList();
         }
 
         #endregion
@@ -74,16 +72,12 @@ namespace obriLix.Business.Libraries
 
         public List<Folder> GetFolders(int folderId)
         {
-            var d = _repository.GetFolders(folderId).ToList();
-            var l = d.ConvertAll(Folder.Data2Folder);
-            return l;
+            return _repository.GetFolders(folderId).ConvertAll(Folder.Data2Folder);
         }
 
         public List<File> GetFiles(int folderId)
         {
-            var d = _repository.GetFiles(folderId).ToList();
-            var l = d.ConvertAll(File.Data2File);
-            return l;
+            return _repository.GetFiles(folderId).ConvertAll(File.Data2File);
         }
 
         public  bool LibraryViewPermission(List<string> LibraryProjectsNames, string RequestedRelativePath)

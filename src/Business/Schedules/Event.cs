@@ -108,8 +108,7 @@ namespace obriLix.Business.Schedules
             bool eventStartInDay = (WhenFrom >= dayStart && WhenFrom <= dayEnd);
             bool eventEndInDay = (WhenTo >= dayStart && WhenTo <= dayEnd);
             bool eventContainsDay = (WhenFrom < dayStart && WhenTo > dayEnd);
-            bool answ = eventStartInDay || eventEndInDay || eventContainsDay;
-            return answ;
+            return eventStartInDay || eventEndInDay || eventContainsDay;
         }
 
         /// <summary>
@@ -132,8 +131,7 @@ namespace obriLix.Business.Schedules
             bool eventStartInDayHour = (WhenFrom >= dayStart && WhenFrom <= dayEnd);
             bool eventEndInDayHour = (WhenTo > dayStart && WhenTo <= dayEnd);
             bool eventContainsDayHour = (WhenFrom < dayStart && WhenTo > dayEnd);
-            bool answ = eventStartInDayHour || eventEndInDayHour || eventContainsDayHour;
-            return answ;
+            return eventStartInDayHour || eventEndInDayHour || eventContainsDayHour;
         }
 
         public DateTime WhenFrom
@@ -305,8 +303,7 @@ namespace obriLix.Business.Schedules
         /// </summary>
         public static Event Data2Event(egTrackerData.Events.Repository.eventData data)
         {
-            Event answ = new Event(data);
-            return answ;
+            return new Event(data);
         }
     }
 }

@@ -50,8 +50,7 @@ namespace obriLix.Business.Schedules
 
 			var events = data.Select(listOfIds).ConvertAll(Event.Data2Event);
 
-			Events answ = new Events(events);
-			return answ;
+			return new Events(events);
         }
 
         /// <summary>
@@ -64,8 +63,7 @@ namespace obriLix.Business.Schedules
 
 			var events = data.Select(listOfIds).ConvertAll(Event.Data2Event);
 
-			Events answ = new Events(events);
-			return answ;
+			return new Events(events);
         }
 
     }

@@ -28,7 +28,7 @@ namespace obriLix.Business.DatesTimes
 
 		#region Constructors
 		public DateTime()
-			: this((System.Nullable<System.DateTime>)null)
+			: this(null)
 		{
 		}
 

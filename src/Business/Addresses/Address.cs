@@ -26,10 +26,10 @@ namespace obriLix.Business.Addresses
                     City = fields[1].Trim();
 
                     string state = fields[2].Trim();
-                    List<string> fields2 = state.Split(" ".ToCharArray()).ToList();
-                    if (fields2.Count > 0)
+                    List<string> stateWords = state.Split(" ".ToCharArray()).ToList();
+                    if (stateWords.Count > 0)
                     {
-                        State = fields2[0].Trim();
+                        State = stateWords[0].Trim();
                     }
                 }
             }

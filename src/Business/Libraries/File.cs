@@ -19,8 +19,8 @@ namespace obriLix.Business.Libraries
 		/// </summary>
 		public File(int id)
 		{
-			Repository r = new Repository();
-			_data = r.GetFile(id);
+			Repository repository = new Repository();
+			_data = repository.GetFile(id);
 		}
 		#endregion Constructors
 
@@ -73,8 +73,8 @@ namespace obriLix.Business.Libraries
 		/// </summary>
 		public byte[] GetFileContents()
 		{
-			Repository r = new Repository(this.NetworkId, drabeZo.Helpers.Settings.LibraryPathRelative);
-			return r.GetFileContents(this.FileId);
+			Repository repository = new Repository(this.NetworkId, drabeZo.Helpers.Settings.LibraryPathRelative);
+			return repository.GetFileContents(this.FileId);
 		}
 		#endregion methods
 

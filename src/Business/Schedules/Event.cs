@@ -43,8 +43,8 @@ namespace obriLix.Business.Schedules
             {
                 if (_data.EventId == 0)
                 {
-                    egTrackerData.Events.Repository data = new egTrackerData.Events.Repository();
-                    _data = data.Single(Id);
+                    egTrackerData.Events.Repository repository = new egTrackerData.Events.Repository();
+                    _data = repository.Single(Id);
                 }
                 return _data;
             }
@@ -278,23 +278,23 @@ namespace obriLix.Business.Schedules
         /// <summary>
         /// One repository instance is shared by all static calls.
         /// </summary>
-        private static egTrackerData.Events.Repository data = new egTrackerData.Events.Repository();
+        private static egTrackerData.Events.Repository repository = new egTrackerData.Events.Repository();
 
 		public static void Delete(int id)
 		{
             // All writes take their time from DatesTimes.DateTime.Now, not System.DateTime.Now.
             DateTime now = obriLix.Business.DatesTimes.DateTime.Now;
-            data.Delete(id, now);
+            repository.Delete(id, now);
 		}
 		public static int Insert(string title, DateTime whenFrom, DateTime whenTo, int projectId, List<int> assignedToUserId, string description)
 		{
             DateTime now = obriLix.Business.DatesTimes.DateTime.Now;
-            return data.Insert(title, whenFrom, whenTo, projectId, assignedToUserId, description, now);
+            return repository.Insert(title, whenFrom, whenTo, projectId, assignedToUserId, description, now);
 		}
 		public static int Update(int id, string title, DateTime whenFrom, DateTime whenTo, int projectId, List<int> assignedToUserId, string description)
 		{
             DateTime now = obriLix.Business.DatesTimes.DateTime.Now;
-            return data.Update(id, title, whenFrom, whenTo, projectId, assignedToUserId, description, now);
+            return repository.Update(id, title, whenFrom, whenTo, projectId, assignedToUserId, description, now);
 		}
 
         /// <summary>

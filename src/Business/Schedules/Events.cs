@@ -45,10 +45,10 @@ namespace obriLix.Business.Schedules
         /// </summary>
         public static Events Search(DateTime? start, DateTime? end, List<int> projectsIds, List<int> assignedToUserId)
         {
-            egTrackerData.Events.Repository data = new egTrackerData.Events.Repository();
-            List<int> listOfIds = data.Search(start, end, projectsIds, assignedToUserId);
+            egTrackerData.Events.Repository repository = new egTrackerData.Events.Repository();
+            List<int> listOfIds = repository.Search(start, end, projectsIds, assignedToUserId);
 
-			var events = data.Select(listOfIds).ConvertAll(Event.Data2Event);
+			var events = repository.Select(listOfIds).ConvertAll(Event.Data2Event);
 
 			return new Events(events);
         }
@@ -58,10 +58,10 @@ namespace obriLix.Business.Schedules
         /// </summary>
         public static Events Search(SeachType searchType, DateTime start, DateTime end, List<int> projectsIds)
         {
-            egTrackerData.Events.Repository data = new egTrackerData.Events.Repository();
-            List<int> listOfIds = data.Search(searchType, start, end, projectsIds);
+            egTrackerData.Events.Repository repository = new egTrackerData.Events.Repository();
+            List<int> listOfIds = repository.Search(searchType, start, end, projectsIds);
 
-			var events = data.Select(listOfIds).ConvertAll(Event.Data2Event);
+			var events = repository.Select(listOfIds).ConvertAll(Event.Data2Event);
 
 			return new Events(events);
         }

@@ -437,7 +437,7 @@ namespace obriLix.bravaNix.egOpenXmlFormat
         /// The part is looked up again on every access. If none exists, one is created, so the
         /// workbook only ever gets one shared string part.
         /// </summary>
-        private SharedStringTablePart shareStringPart
+        private SharedStringTablePart sharedStringPart
         {
             get
             {
@@ -587,16 +587,16 @@ namespace obriLix.bravaNix.egOpenXmlFormat
 
         private int InsertSharedStringItem(string text)
         {
-            if (shareStringPart.SharedStringTable == null)
+            if (sharedStringPart.SharedStringTable == null)
             {
-                shareStringPart.SharedStringTable = new SharedStringTable();
+                sharedStringPart.SharedStringTable = new SharedStringTable();
             }
             var i = 0;
 
             // The search is linear. If the text is already in the table, its existing index is
             // reused, so repeated text is stored once. The comparison uses InnerText, and it is
             // case-sensitive.
-            foreach (var item in shareStringPart.SharedStringTable.Elements<SharedStringItem>())
+            foreach (var item in sharedStringPart.SharedStringTable.Elements<SharedStringItem>())
             {
                 if (item.InnerText == text)
                 {
@@ -608,8 +608,8 @@ namespace obriLix.bravaNix.egOpenXmlFormat
 
             // New text goes at the end, so its index equals the number of items before it. For
             // example, with 5 items the new one is 5. The table is saved after each insert.
-            shareStringPart.SharedStringTable.AppendChild(new SharedStringItem(new Text(text)));
-            shareStringPart.SharedStringTable.Save();
+            sharedStringPart.SharedStringTable.AppendChild(new SharedStringItem(new Text(text)));
+            sharedStringPart.SharedStringTable.Save();
 
             return i;
         }

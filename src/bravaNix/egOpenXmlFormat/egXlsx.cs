@@ -629,24 +629,10 @@ namespace obriLix.bravaNix.egOpenXmlFormat
 
         private Cell CellGet(string columnName, uint rowIndex, Worksheet worksheet)
         {
-            var sd = worksheet.GetFirstChild<SheetData>();
             var cellReference = columnName + rowIndex;
 
-            Row rw;
-            // A missing row goes before the first row with a higher RowIndex, so rows stay sorted
-            // as the schema requires.
-            if (sd.Elements<Row>().Where(r => r.RowIndex == rowIndex).Count() != 0)
-            {
-                rw = sd.Elements<Row>().Where(r => r.RowIndex == rowIndex).First();
-            }
-            else
-            {
-                rw = new Row
-                {
-                    RowIndex = rowIndex
-                };
-                sd.InsertBefore(rw, sd.Elements<Row>().FirstOrDefault(r => r.RowIndex > rowIndex));
-            }
+            // RowGet finds the row, or adds it in RowIndex order.
+            var rw = RowGet(worksheet, rowIndex);
 
             if (rw.Elements<Cell>().Where(c => c.CellReference.Value == cellReference).Count() > 0)
             {
@@ -706,8 +692,8 @@ namespace obriLix.bravaNix.egOpenXmlFormat
         }
 
         /// <summary>
-        /// A missing row is created and inserted in RowIndex order, so setting a height also adds
-        /// the row.
+        /// A missing row is created and inserted in RowIndex order, so setting a cell or a height
+        /// adds the row.
         /// </summary>
         private Row RowGet(Worksheet worksheet, uint rowIndex)
         {
